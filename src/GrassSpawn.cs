@@ -367,21 +367,25 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 					var processName = process.ProcessName.ToLower();
 
 					// The launcher is matched by exact name, ignoring case. The continue keeps it
-					// out of the substring check below.
+					// out of the cheat check below.
 					if (processName.Equals(launcherProcessName.ToLower()))
 					{
 						processFound = true;
 						continue;
 					}
 
-					// This is a substring match, so any process whose name merely contains an
-					// entry such as "ida" or "visual" ends the game.
-					if (cheatProcess.Any(p => processName.Contains(p.ToLower()))){
+					// Names are matched whole, so a process whose name merely contains an entry
+					// such as "ida" or "visual" does not end the game.
+					if (cheatProcess.Any(p => processName.Equals(p.ToLower()))){
 						System.Environment.Exit(0);
 					}
 				}
 				catch (Exception)
 				{
+				}
+				finally
+				{
+					process.Dispose();
 				}
 			}
 

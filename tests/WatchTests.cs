@@ -61,6 +61,7 @@ public class WatchTests
 	[InlineData("", false)]
 	[InlineData("FenriNix", true)]
 	[InlineData("FenriNix x64dbg", false)]
+	[InlineData("FenriNix holiday", true)]
 	public void StartEndsAtTheWatchsFirstPass(string running, bool sent)
 	{
 		string output = WatchTests.Run("Example.dll", "", running);
