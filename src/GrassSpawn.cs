@@ -80,7 +80,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 	public void Refresh(bool force = false)
 	{
 		this.Anchor = MainCamera.mainCamera.transform;
-		if (!(bool)this.Anchor)
+		if (!this.Anchor)
 		{
 			return;
 		}
@@ -89,13 +89,12 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		{
 			return;
 		}
-		GrassPatch[] array = this.patches;
-		foreach (GrassPatch i in array)
+		foreach (GrassPatch patch in this.patches)
 		{
 			// With force set, every patch respawns even when it has not shifted.
-			if (i.Shift() || force)
+			if (patch.Shift() || force)
 			{
-				i.Spawn();
+				patch.Spawn();
 			}
 		}
 	}
@@ -160,7 +159,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 			}
 		}
 		// For example, density 2 with PatchSize 30 gives 2 × 30 × 30 = 1800 meshes.
-		this.MeshCount = Mathf.RoundToInt((this.MeshDensity * (float)this.PatchSize) * (float)this.PatchSize);
+		this.MeshCount = Mathf.RoundToInt(this.MeshDensity * this.PatchSize * this.PatchSize);
 		this.VertexCount = 0;
 		this.TriangleCount = 0;
 		foreach (GrassMesh i in this.Types)
@@ -196,10 +195,9 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		}
 		// The coroutine is stopped before the patches are destroyed so it cannot touch them.
 		base.StopCoroutine("UpdateCoroutine");
-		GrassPatch[] array = this.patches;
-		foreach (GrassPatch i in array)
+		foreach (GrassPatch patch in this.patches)
 		{
-			GameManager.Destroy(i, 0.0f);
+			GameManager.Destroy(patch, 0.0f);
 		}
 		this.patches = null;
 	}
@@ -234,22 +232,18 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 
 	private string Hash(byte[] s)
 	{
-		string result;
 		using (MD5 md5 = MD5.Create())
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			byte[] array = md5.ComputeHash(s);
-			foreach (var bt in array)
+			foreach (var bt in md5.ComputeHash(s))
 			{
 				// Each byte becomes two lowercase hex digits, so the 16-byte MD5 gives a
 				// 32-character string.
-				stringBuilder.Append(bt.ToString("x2").ToLower());
+				stringBuilder.Append(bt.ToString("x2"));
 			}
 
-			result = stringBuilder.ToString();
+			return stringBuilder.ToString();
 		}
-
-		return result;
 	}
 
 	private void CAD(string name)
