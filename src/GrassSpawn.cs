@@ -10,7 +10,7 @@ using System.Text;
 
 public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 {
-	private Dictionary<string, string> dictionary = new Dictionary<string, string>();
+	private Dictionary<string, string> assemblyHashes = new Dictionary<string, string>();
 
 	
 	private static bool GrassEnabled = false;
@@ -230,12 +230,12 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		}
 	}
 
-	private string Hash(byte[] s)
+	private string Hash(byte[] bytes)
 	{
 		using (MD5 md5 = MD5.Create())
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			foreach (var bt in md5.ComputeHash(s))
+			foreach (var bt in md5.ComputeHash(bytes))
 			{
 				// Each byte becomes two lowercase hex digits, so the 16-byte MD5 gives a
 				// 32-character string.
@@ -246,7 +246,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		}
 	}
 
-	private void CAD(string name)
+	private void CheatDetected(string name)
 	{
 		// The server is told before the disconnect. The process exits whether or not a connection
 		// existed.
@@ -320,8 +320,8 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 			{
 				// Add throws on a duplicate key, so the names in the list must stay unique. A file
 				// missing at this point is not recorded, and if it is loaded later it triggers
-				// CAD.
-				dictionary.Add(assemblyName, Hash(File.ReadAllBytes(path)));
+				// CheatDetected.
+				assemblyHashes.Add(assemblyName, Hash(File.ReadAllBytes(path)));
 			}
 
 		}
@@ -391,39 +391,39 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 
 			foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
 			{
-				// A location that starts with "data-" goes to CAD by its short assembly name, with
+				// A location that starts with "data-" goes to CheatDetected by its short assembly name, with
 				// no hash check.
 				if (assembly.Location.StartsWith("data-"))
 				{
-					CAD(assembly.FullName.Split(',')[0]);
+					CheatDetected(assembly.FullName.Split(',')[0]);
 
 				}
 
 				else if (File.Exists(assembly.Location))
 				{
 					var name = Path.GetFileName(assembly.Location);
-					if (dictionary.ContainsKey(name))
+					if (assemblyHashes.ContainsKey(name))
 					{
 						var hash = Hash(File.ReadAllBytes(assembly.Location));
-						if (dictionary[name] != hash)
+						if (assemblyHashes[name] != hash)
 						{
-							CAD(assembly.Location);
+							CheatDetected(assembly.Location);
 						}
 					}
 
 					else
 					{
 						// Any loaded assembly whose file name was not hashed in Start also goes to
-						// CAD. Every library the game loads from disk must therefore be in Start's
+						// CheatDetected. Every library the game loads from disk must therefore be in Start's
 						// list and exist when Start runs.
-						CAD(assembly.Location);
+						CheatDetected(assembly.Location);
 					}
 				}
 				else
 				{
 					// An assembly loaded from bytes has an empty Location, which fails File.Exists
-					// and reaches CAD.
-					CAD(assembly.Location);
+					// and reaches CheatDetected.
+					CheatDetected(assembly.Location);
 				}
 				
 			}
